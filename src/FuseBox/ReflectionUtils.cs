@@ -182,7 +182,9 @@ namespace FuseBox
 
         private static bool UnitySerializationFilter(FieldInfo fieldInfo)
         {
-            return true;
+            if (fieldInfo.IsStatic || fieldInfo.IsInitOnly || fieldInfo.IsLiteral || fieldInfo.IsNotSerialized)
+                return false;
+            return fieldInfo.IsPublic || fieldInfo.IsDefined(typeof(UnityEngine.SerializeField), false);
         }
 
         #endregion
@@ -195,9 +197,9 @@ namespace FuseBox
             return (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(inner));
         }
 
-        public static IList CreateGenericDict(Type innerKey, Type innerValue)
+        public static IDictionary CreateGenericDict(Type innerKey, Type innerValue)
         {
-            return (IList)Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(innerKey, innerValue));
+            return (IDictionary)Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(innerKey, innerValue));
         }
 
         #region ATTRIBUTES

@@ -27,6 +27,29 @@ namespace FuseBox.Internal
     }
 
     /// <summary>
+    /// Holds one item in value: a UnityEngine.Object goes to the serialized unityBackend, any other
+    /// item to a field Unity does not serialize.
+    /// </summary>
+    [Serializable]
+    public abstract class IProxy<TInterface, TContainer> : IProxyInternal
+        where TInterface : class
+        where TContainer : IProxy<TInterface, TContainer>, new()
+    {
+        [NonSerialized] private TInterface pocoBackend;
+
+        public TInterface value
+        {
+            get => isPocoBacked ? pocoBackend : unityBackend as TInterface;
+            set
+            {
+                isPocoBacked = !(value is Object);
+                unityBackend = value as Object;
+                pocoBackend = isPocoBacked ? value : null;
+            }
+        }
+    }
+
+    /// <summary>
     /// Every member except GetEnumerator is an explicit interface implementation, so adding,
     /// removing or indexing needs an IList&lt;TInterface&gt; or ICollection&lt;TInterface&gt;
     /// reference.
@@ -38,10 +61,9 @@ namespace FuseBox.Internal
 
     {
         /// <summary>
-        /// The constructor does not create this list, so it has to be assigned before any member is
-        /// used.
+        /// Created empty here; Unity's serializer replaces it with the stored list.
         /// </summary>
-        [SerializeField] protected List<TContainer> iProxyInnerContainer;
+        [SerializeField] protected List<TContainer> iProxyInnerContainer = new List<TContainer>();
 
         IEnumerator IEnumerable.GetEnumerator()
         {
