@@ -75,11 +75,12 @@ namespace FuseBox.Example
             Console.WriteLine("serialized fields: " + string.Join(", ", map.Keys));
 
             string project = Path.Combine(Path.GetTempPath(), "FuseBoxExample" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(project, "Assets", "Textures"));
+            string grassFile = Path.Combine(project, "Assets", "Textures", "grass.png");
+            Directory.CreateDirectory(Path.GetDirectoryName(grassFile));
             Application.dataPath = Path.Combine(project, "Assets").Replace("\\", "/");
-            File.WriteAllText(Path.Combine(project, "Assets", "Textures", "grass.png"), "png");
+            File.WriteAllText(grassFile, "png");
 
-            AssetPath grass = new AssetPath(Path.Combine(project, "Assets", "Textures", "grass.png"));
+            AssetPath grass = new AssetPath(grassFile);
             Console.WriteLine("asset: " + grass + " exists: " + grass.Exists());
             AssetPath stone = grass.WithName("stone");
             Console.WriteLine("asset: " + stone + " exists: " + stone.Exists());
