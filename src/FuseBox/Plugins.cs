@@ -9,6 +9,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace FuseBox
@@ -280,7 +281,7 @@ namespace FuseBox
         #region ATTRIBUTE
 
         /// <summary>
-        /// Reports non-abstract types carrying an attribute of type filter and hands over the
+        /// Reports non-abstract types carrying an attribute of type filter and hands over the first
         /// instance found. The lookup passes inherit true, so with A marked [MyTag] and B : A, both
         /// A and B are reported, provided MyTag's AttributeUsage allows inheritance.
         /// </summary>
@@ -297,9 +298,9 @@ namespace FuseBox
             IEnumerable<Type> eligibleCandidates = ReflectionUtils.GetAllLoadableTypes(assemblies);
             foreach (Type candidate in eligibleCandidates)
             {
-                if (candidate.GetCustomAttribute(filter, true) == null || candidate.IsAbstract) continue;
+                if (candidate.GetCustomAttributes(filter, true).FirstOrDefault() == null || candidate.IsAbstract) continue;
                 {
-                    callback(candidate, candidate.GetCustomAttribute(filter, true));
+                    callback(candidate, (Attribute) candidate.GetCustomAttributes(filter, true).FirstOrDefault());
                 }
             }
         }
@@ -320,9 +321,9 @@ namespace FuseBox
             IEnumerable<Type> eligibleCandidates = ReflectionUtils.GetAllLoadableTypes(assemblies);
             foreach (Type candidate in eligibleCandidates)
             {
-                if (candidate.GetCustomAttribute(filter, true) == null || candidate.IsAbstract) continue;
+                if (candidate.GetCustomAttributes(filter, true).FirstOrDefault() == null || candidate.IsAbstract) continue;
                 {
-                    yield return (candidate, candidate.GetCustomAttribute(filter, true));
+                    yield return (candidate, (Attribute) candidate.GetCustomAttributes(filter, true).FirstOrDefault());
                 }
             }
         }

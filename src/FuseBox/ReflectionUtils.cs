@@ -49,12 +49,12 @@ namespace FuseBox
         #region HAS
 
         /// <summary>
-        /// Branches on whether type itself is an interface: interfaces are tested with Implements,
-        /// all other types with IsChildOf.
+        /// Branches on whether contract is an interface: interface contracts are tested with
+        /// Implements, all other contracts with IsChildOf.
         /// </summary>
         public static bool HasContract(Type type, Type contract)
         {
-            if (type.IsInterface) return Implements(type, contract);
+            if (contract.IsInterface) return Implements(type, contract);
             return IsChildOf(type, contract);
         }
 
@@ -64,7 +64,7 @@ namespace FuseBox
         /// </summary>
         public static bool HasRawGenericContract(Type type, Type rawContract, out List<Type> genericArgs)
         {
-            if (type.IsInterface) return ImplementsRawGeneric(type, rawContract, out genericArgs);
+            if (rawContract.IsInterface) return ImplementsRawGeneric(type, rawContract, out genericArgs);
             return IsChildOfRawGeneric(type, rawContract, out genericArgs);
         }
 

@@ -8,8 +8,9 @@ namespace FuseBox.Tests
 {
     public class AssetPathTests : IDisposable
     {
+        // The folder name holds "Assets", so only dataPath's last Assets may be stripped.
         private readonly string project =
-            Path.Combine(Path.GetTempPath(), "FuseBoxTests" + Guid.NewGuid().ToString("N")).Replace("\\", "/");
+            Path.Combine(Path.GetTempPath(), "FuseBoxAssetsTests" + Guid.NewGuid().ToString("N")).Replace("\\", "/");
 
         public AssetPathTests()
         {
@@ -66,6 +67,9 @@ namespace FuseBox.Tests
             Assert.False(path.WithName("stone").Exists());
             path.ToParent();
             Assert.Equal("Assets/Tex", path.ToString().TrimEnd('/'));
+            AssetPath dir = "Assets/Tex/";
+            dir.ToParent();
+            Assert.Equal("Assets", dir.ToString().Trim('/'));
         }
     }
 }

@@ -82,6 +82,16 @@ namespace FuseBox.Tests
     {
     }
 
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public class MultiTagAttribute : Attribute
+    {
+    }
+
+    [MultiTag, MultiTag]
+    public class TwiceTagged
+    {
+    }
+
     public class Serialized
     {
         public int visible;

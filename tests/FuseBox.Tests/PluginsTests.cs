@@ -86,6 +86,8 @@ namespace FuseBox.Tests
                 typed.OrderBy(f => f.Item1.Name));
             Assert.Equal(new[] {typeof(Tagged), typeof(TaggedChild)},
                 Plugins.ByAttribute<TagAttribute>(Asm).Select(f => f.Item1).OrderBy(t => t.Name));
+            Assert.Equal(new[] {typeof(TwiceTagged)}, Collect(cb => Plugins.ByAttribute<MultiTagAttribute>((t, a) => cb(t), Asm)));
+            Assert.Equal(new[] {typeof(TwiceTagged)}, Plugins.ByAttribute<MultiTagAttribute>(Asm).Select(f => f.Item1));
             Assert.Throws<ArgumentException>(() => Plugins.ByAttribute(typeof(PluginA), (t, a) => { }, Asm));
             Assert.Throws<ArgumentException>(() => Plugins.ByAttribute(typeof(PluginA), Asm).ToList());
         }

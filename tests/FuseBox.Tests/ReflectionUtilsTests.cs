@@ -28,6 +28,7 @@ namespace FuseBox.Tests
             Assert.False(ReflectionUtils.Implements(typeof(PluginA), typeof(PluginBase)));
             Assert.True(ReflectionUtils.HasContract(typeof(IDerivedPlugin), typeof(IPlugin)));
             Assert.True(ReflectionUtils.HasContract(typeof(PluginLeaf), typeof(PluginBase)));
+            Assert.True(ReflectionUtils.HasContract(typeof(ImplA), typeof(IPlugin)));
         }
 
         [Fact]
@@ -38,6 +39,8 @@ namespace FuseBox.Tests
             Assert.False(ReflectionUtils.IsChildOfRawGeneric(typeof(Handler<int, string>), typeof(Handler<,>), out args));
             Assert.Null(args);
             Assert.True(ReflectionUtils.HasRawGenericContract(typeof(IStringHandler), typeof(IHandler<>), out args));
+            Assert.Equal(new[] {typeof(string)}, args);
+            Assert.True(ReflectionUtils.HasRawGenericContract(typeof(StringHandler), typeof(IHandler<>), out args));
             Assert.Equal(new[] {typeof(string)}, args);
             Assert.False(ReflectionUtils.ImplementsRawGeneric(typeof(ImplA), typeof(IHandler<>), out args));
             Assert.Null(args);

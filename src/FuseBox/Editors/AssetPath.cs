@@ -84,14 +84,16 @@ namespace FuseBox.Editors
         public AssetPath WithExt(string ext) => new AssetPath(this) {ext = ext};
 
         /// <summary>
-        /// Application.dataPath is the project's Assets folder; removing Assets leaves the project
-        /// root, so /Proj/Assets becomes /Proj/ and the relative path is appended to it.
+        /// Application.dataPath is the project's Assets folder; removing its last Assets leaves the
+        /// project root, so /Proj/Assets becomes /Proj/ and the relative path is appended to it.
         /// </summary>
-        public bool Exists() => File.Exists(Application.dataPath.Replace("Assets", "") + ToString());
+        public bool Exists() => File.Exists(Application.dataPath
+            .Remove(Application.dataPath.LastIndexOf("Assets", StringComparison.Ordinal)) + ToString());
 
         public AssetPath WithoutExt() => new AssetPath(this).WithExt("");
 
-        public string ToSystemPath() => Application.dataPath.Replace("Assets", "") + (string) this;
+        public string ToSystemPath() => Application.dataPath
+            .Remove(Application.dataPath.LastIndexOf("Assets", StringComparison.Ordinal)) + (string) this;
 
         public void FromSystemPath(string path)
         {
@@ -104,7 +106,8 @@ namespace FuseBox.Editors
             // Strips the project root so an absolute path becomes relative:
             // C:/Proj/Assets/Tex/a.png becomes /Assets/Tex/a.png, then loses its leading slash,
             // and the steps below give dir Assets/Tex, name a, ext png.
-            path = path.Replace(Application.dataPath.Replace("Assets", "")
+            path = path.Replace(Application.dataPath
+                .Remove(Application.dataPath.LastIndexOf("Assets", StringComparison.Ordinal))
                 .TrimEnd('/'), "");
             if (path.Length > 1) path = path.TrimStart('/');
 
@@ -147,10 +150,10 @@ namespace FuseBox.Editors
         }
 
         /// <summary>
-        /// Replaces this value in place: the parent of the absolute system path is parsed back
-        /// through FromSystemPath.
+        /// Replaces this value in place: the parent of the absolute system path, without the
+        /// trailing slash a directory path has, is parsed back through FromSystemPath.
         /// </summary>
-        public void ToParent() => FromSystemPath(Directory.GetParent(ToSystemPath())
+        public void ToParent() => FromSystemPath(Directory.GetParent(ToSystemPath().TrimEnd('/'))
             .FullName);
     }
 }
