@@ -87,13 +87,14 @@ namespace FuseBox.Editors
         /// Application.dataPath is the project's Assets folder; removing its last Assets leaves the
         /// project root, so /Proj/Assets becomes /Proj/ and the relative path is appended to it.
         /// </summary>
-        public bool Exists() => File.Exists(Application.dataPath
-            .Remove(Application.dataPath.LastIndexOf("Assets", StringComparison.Ordinal)) + ToString());
+        private static string projectRoot =>
+            Application.dataPath.Remove(Application.dataPath.LastIndexOf("Assets", StringComparison.Ordinal));
+
+        public bool Exists() => File.Exists(projectRoot + ToString());
 
         public AssetPath WithoutExt() => new AssetPath(this).WithExt("");
 
-        public string ToSystemPath() => Application.dataPath
-            .Remove(Application.dataPath.LastIndexOf("Assets", StringComparison.Ordinal)) + (string) this;
+        public string ToSystemPath() => projectRoot + (string) this;
 
         public void FromSystemPath(string path)
         {
@@ -106,8 +107,7 @@ namespace FuseBox.Editors
             // Strips the project root so an absolute path becomes relative:
             // C:/Proj/Assets/Tex/a.png becomes /Assets/Tex/a.png, then loses its leading slash,
             // and the steps below give dir Assets/Tex, name a, ext png.
-            path = path.Replace(Application.dataPath
-                .Remove(Application.dataPath.LastIndexOf("Assets", StringComparison.Ordinal))
+            path = path.Replace(projectRoot
                 .TrimEnd('/'), "");
             if (path.Length > 1) path = path.TrimStart('/');
 
