@@ -77,15 +77,12 @@ namespace FuseBox
             if (filter.IsInterface)
                 throw new ArgumentException("Not a class", nameof(filter));
 
-            IEnumerable<Type> eligibleCandidates = ReflectionUtils.GetAllLoadableTypes(assemblies);
-            foreach (Type candidate in eligibleCandidates)
+            foreach (Type candidate in ReflectionUtils.GetAllLoadableTypes(assemblies))
             {
                 // IsSubclassOf follows base classes only, so a type related to filter only through
                 // an interface never passes here.
                 if (!ReflectionUtils.IsChildOf(candidate, filter) || candidate.IsAbstract) continue;
-                {
-                    callback(candidate);
-                }
+                callback(candidate);
             }
         }
 
@@ -100,13 +97,10 @@ namespace FuseBox
             if (filter.IsInterface)
                 throw new ArgumentException("Not a class", nameof(filter));
 
-            IEnumerable<Type> eligibleCandidates = ReflectionUtils.GetAllLoadableTypes(assemblies);
-            foreach (Type candidate in eligibleCandidates)
+            foreach (Type candidate in ReflectionUtils.GetAllLoadableTypes(assemblies))
             {
                 if (!ReflectionUtils.IsChildOf(candidate, filter) || candidate.IsAbstract) continue;
-                {
-                    yield return candidate;
-                }
+                yield return candidate;
             }
         }
 
@@ -187,8 +181,7 @@ namespace FuseBox
             if (!filter.IsInterface)
                 throw new ArgumentException("Not an interface", nameof(filter));
 
-            IEnumerable<Type> eligibleCandidates = ReflectionUtils.GetAllLoadableTypes(assemblies);
-            foreach (Type candidate in eligibleCandidates)
+            foreach (Type candidate in ReflectionUtils.GetAllLoadableTypes(assemblies))
             {
                 if (!ReflectionUtils.Implements(candidate, filter))
                     continue;
@@ -207,8 +200,7 @@ namespace FuseBox
             if (!filter.IsInterface)
                 throw new ArgumentException("Not an interface", nameof(filter));
 
-            IEnumerable<Type> eligibleCandidates = ReflectionUtils.GetAllLoadableTypes(assemblies);
-            foreach (Type candidate in eligibleCandidates)
+            foreach (Type candidate in ReflectionUtils.GetAllLoadableTypes(assemblies))
             {
                 if (!ReflectionUtils.Implements(candidate, filter))
                     continue;
@@ -295,13 +287,10 @@ namespace FuseBox
             if (!typeof(Attribute).IsAssignableFrom(filter))
                 throw new ArgumentException("Not an attribute", nameof(filter));
 
-            IEnumerable<Type> eligibleCandidates = ReflectionUtils.GetAllLoadableTypes(assemblies);
-            foreach (Type candidate in eligibleCandidates)
+            foreach (Type candidate in ReflectionUtils.GetAllLoadableTypes(assemblies))
             {
                 if (candidate.GetCustomAttributes(filter, true).FirstOrDefault() == null || candidate.IsAbstract) continue;
-                {
-                    callback(candidate, (Attribute) candidate.GetCustomAttributes(filter, true).FirstOrDefault());
-                }
+                callback(candidate, (Attribute) candidate.GetCustomAttributes(filter, true).FirstOrDefault());
             }
         }
 
@@ -318,13 +307,10 @@ namespace FuseBox
             if (!filter.IsSubclassOf(typeof(Attribute)))
                 throw new ArgumentException("Not an attribute", nameof(filter));
 
-            IEnumerable<Type> eligibleCandidates = ReflectionUtils.GetAllLoadableTypes(assemblies);
-            foreach (Type candidate in eligibleCandidates)
+            foreach (Type candidate in ReflectionUtils.GetAllLoadableTypes(assemblies))
             {
                 if (candidate.GetCustomAttributes(filter, true).FirstOrDefault() == null || candidate.IsAbstract) continue;
-                {
-                    yield return (candidate, (Attribute) candidate.GetCustomAttributes(filter, true).FirstOrDefault());
-                }
+                yield return (candidate, (Attribute) candidate.GetCustomAttributes(filter, true).FirstOrDefault());
             }
         }
 
