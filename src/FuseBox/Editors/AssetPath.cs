@@ -94,7 +94,7 @@ namespace FuseBox.Editors
 
         public AssetPath WithoutExt() => new AssetPath(this).WithExt("");
 
-        public string ToSystemPath() => projectRoot + (string) this;
+        public string ToSystemPath() => projectRoot + ToString();
 
         public void FromSystemPath(string path)
         {
@@ -114,8 +114,6 @@ namespace FuseBox.Editors
             // GetDirectoryName returns backslash separators on Windows, hence the replace.
             dir = Path.GetDirectoryName(path)
                 .Replace("\\", "/");
-
-            dir = dir.Replace("\\", "/");
 
             name = Path.GetFileNameWithoutExtension(path);
 
