@@ -184,7 +184,7 @@ namespace FuseBox.Internal
             // move index 0 to 1, 1 to 2, and the third parks it at Count + 1, which is 3, and
             // returns false.
             if ((uint) index >= (uint) list.Count)
-                return this.MoveNextRare();
+                return MoveNextRare();
             current = list[index].value;
             ++index;
             return true;
