@@ -70,7 +70,7 @@ namespace FuseBox
 
         #endregion
 
-        #region INERHITANCE
+        #region INHERITANCE
 
         /// <summary>
         /// IsSubclassOf walks base classes only, so an interface parent never matches, and a type
